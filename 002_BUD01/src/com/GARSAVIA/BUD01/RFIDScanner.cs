@@ -216,7 +216,7 @@ namespace GARSAVIA.BUD01
             }
 
           } catch ( System.TimeoutException e ) {
-          } catch ( System.IO.IOException e ) {
+          } catch ( Exception e ) {
             if ( !IsOpened() ) {
               mReceiveData.Clear();
               break;
