@@ -54,7 +54,7 @@ namespace BUD01Device
         byte bcc = Next();
         lock ( output ) {
           try {
-            if ( data.Aggregate( (byte) ( 0x50 ^ length ^ code ), ( x, b ) => (byte) ( x ^ b ) ) != bcc ) {
+            if ( Bcc( new byte[] { 0x50, length, code }.Concat( data ) ) != bcc ) {
               throw new InvalidDataException();
             }
             byte[] answer = Answer( code, data );
@@ -179,9 +179,15 @@ namespace BUD01Device
     private static void Send( byte status, byte[] data )
     {
       byte[] frame = new byte[] { 0x50, (byte) data.Length, status }.Concat( data ).ToArray();
-      frame = frame.Concat( new byte[] { frame.Aggregate( (byte) 0, ( x, b ) => (byte) ( x ^ b ) ) } ).ToArray();
+      frame = frame.Concat( new byte[] { Bcc( frame ) } ).ToArray();
       output.Write( frame, 0, frame.Length );
       output.Flush();
+    }
+
+    /// <summary>XOR of every byte before the BCC.</summary>
+    private static byte Bcc( IEnumerable<byte> bytes )
+    {
+      return bytes.Aggregate( (byte) 0, ( x, b ) => (byte) ( x ^ b ) );
     }
 
     private static byte Next()
