@@ -2,12 +2,15 @@
  * Preload library for the BUD01 device stand-in: Mono's SerialPort sets the modem lines (DTR, RTS) when it opens
  * a port, and a pseudo-terminal refuses those ioctls with ENOTTY on this kernel. For a pseudo-terminal, this answers
  * TIOCMGET, TIOCMSET, TIOCMBIS and TIOCMBIC itself, keeping the lines in one value; every other call goes on to the
- * real ioctl.
+ * real ioctl. A poll() that waits with no timeout on one pseudo-terminal answers POLLNVAL once that descriptor has
+ * been closed, as closing a port ends a pending read on Windows; Mono's SerialPort.Read then ends with a
+ * TimeoutException. Every other call passes through.
  * Build: gcc -shared -fPIC -o stubs/ptyioctl.so stubs/ptyioctl.c -ldl    Use: LD_PRELOAD=$PWD/stubs/ptyioctl.so
  */
 #define _GNU_SOURCE
 #include <dlfcn.h>
 #include <errno.h>
+#include <poll.h>
 #include <stdarg.h>
 #include <sys/ioctl.h>
 #include <sys/stat.h>
@@ -39,6 +42,38 @@ int ioctl(int fd, unsigned long request, ...)
         case TIOCMSET: lines = *arg; return 0;
         case TIOCMBIS: lines |= *arg; return 0;
         case TIOCMBIC: lines &= ~*arg; return 0;
+        }
+    }
+    return result;
+}
+
+/* close() calls per descriptor: a reconnect may reuse the number of the descriptor that a read still waits on. */
+static unsigned closes[65536];
+
+int close(int fd)
+{
+    static int (*real_close)(int);
+    if (!real_close)
+        real_close = (int (*)(int)) dlsym(RTLD_NEXT, "close");
+    if (fd >= 0 && fd < 65536)
+        __atomic_add_fetch(&closes[fd], 1, __ATOMIC_SEQ_CST);
+    return real_close(fd);
+}
+
+int poll(struct pollfd *fds, nfds_t nfds, int timeout)
+{
+    static int (*real_poll)(struct pollfd *, nfds_t, int);
+    if (!real_poll)
+        real_poll = (int (*)(struct pollfd *, nfds_t, int)) dlsym(RTLD_NEXT, "poll");
+    if (nfds != 1 || timeout >= 0 || fds->fd < 0 || fds->fd >= 65536 || !is_pty(fds->fd))
+        return real_poll(fds, nfds, timeout);
+
+    unsigned count = __atomic_load_n(&closes[fds->fd], __ATOMIC_SEQ_CST);
+    int result;
+    while ((result = real_poll(fds, 1, 100)) == 0) {
+        if (__atomic_load_n(&closes[fds->fd], __ATOMIC_SEQ_CST) != count) {
+            fds->revents = POLLNVAL;
+            return 1;
         }
     }
     return result;

@@ -207,6 +207,8 @@ public class MainFormTests
         Assert.True( scanner.IsOpened() );
       }
       Assert.False( scanner.IsOpened() );
+      Thread listener = (Thread) typeof( RFIDScanner ).GetField( "mComPortListener", BindingFlags.NonPublic | BindingFlags.Instance ).GetValue( scanner );
+      Assert.True( listener.Join( 5000 ), "the listener still waits on the closed port" );
     }
   }
 }
