@@ -48,14 +48,15 @@ int ioctl(int fd, unsigned long request, ...)
 }
 
 /* close() calls per descriptor: a reconnect may reuse the number of the descriptor that a read still waits on. */
-static unsigned closes[65536];
+#define MAX_FD 65536
+static unsigned closes[MAX_FD];
 
 int close(int fd)
 {
     static int (*real_close)(int);
     if (!real_close)
         real_close = (int (*)(int)) dlsym(RTLD_NEXT, "close");
-    if (fd >= 0 && fd < 65536)
+    if (fd >= 0 && fd < MAX_FD)
         __atomic_add_fetch(&closes[fd], 1, __ATOMIC_SEQ_CST);
     return real_close(fd);
 }
@@ -65,7 +66,7 @@ int poll(struct pollfd *fds, nfds_t nfds, int timeout)
     static int (*real_poll)(struct pollfd *, nfds_t, int);
     if (!real_poll)
         real_poll = (int (*)(struct pollfd *, nfds_t, int)) dlsym(RTLD_NEXT, "poll");
-    if (nfds != 1 || timeout >= 0 || fds->fd < 0 || fds->fd >= 65536 || !is_pty(fds->fd))
+    if (nfds != 1 || timeout >= 0 || fds->fd < 0 || fds->fd >= MAX_FD || !is_pty(fds->fd))
         return real_poll(fds, nfds, timeout);
 
     unsigned count = __atomic_load_n(&closes[fds->fd], __ATOMIC_SEQ_CST);
