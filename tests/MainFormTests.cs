@@ -127,9 +127,11 @@ public class MainFormTests
       Assert.True( window.Ui( () => window.Get<GroupBox>( "grpTagList" ).Enabled && window.Get<Panel>( "pnlBottom" ).Enabled ) );
       Assert.False( window.Ui( () => window.Get<ComboBox>( "cmbSelectDevice" ).Enabled ) );
 
+      window.Click( "btnRead" );
       window.Click( "btnConnect" );
       Assert.False( scanner.IsOpened() );
       Assert.Equal( "接続", window.Ui( () => window.Get<Button>( "btnConnect" ).Text ) );
+      Assert.Equal( "読取開始", window.Ui( () => window.Get<Button>( "btnRead" ).Text ) );
       Assert.False( window.Ui( () => window.Get<GroupBox>( "grpTagList" ).Enabled || window.Get<Panel>( "pnlBottom" ).Enabled ) );
       Assert.True( window.Ui( () => window.Get<ComboBox>( "cmbSelectDevice" ).Enabled ) );
     }
@@ -190,9 +192,11 @@ public class MainFormTests
     using ( Window window = new Window() ) {
       window.Click( "btnConnect" );
       Assert.Equal( "切断", window.Ui( () => window.Get<Button>( "btnConnect" ).Text ) );
+      window.Click( "btnRead" );
       device.Dispose();
       Until( () => window.Ui( () => window.Get<Button>( "btnConnect" ).Text ) == "接続" );
       Assert.False( window.Ui( () => window.Get<GroupBox>( "grpTagList" ).Enabled ) );
+      Assert.Equal( "読取開始", window.Ui( () => window.Get<Button>( "btnRead" ).Text ) );
     }
   }
 

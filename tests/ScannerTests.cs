@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using GARSAVIA.BUD01;
 using Xunit;
@@ -139,7 +140,18 @@ public class ScannerTests
       Thread.Sleep( 100 );
       int count = scanner.GetRecordCount();
       Assert.True( count > 0 );
-      TagInformation record = scanner.GetOutRecord();
+      // a time zone whose offset in 1970 (+01:00) is not its offset in January 2030
+      string zone = Environment.GetEnvironmentVariable( "TZ" );
+      Environment.SetEnvironmentVariable( "TZ", "Europe/London" );
+      TimeZoneInfo.ClearCachedData();
+      TagInformation record;
+      try {
+        record = scanner.GetOutRecord();
+        Assert.Equal( TimeSpan.Zero, record.ReadDate.Offset );
+      } finally {
+        Environment.SetEnvironmentVariable( "TZ", zone );
+        TimeZoneInfo.ClearCachedData();
+      }
       Assert.Equal( "3000", record.Pcbit );
       Assert.Equal( Tag1, record.Epc );
       Assert.InRange( ( record.ReadDate - time ).TotalSeconds, 0, 5 );
@@ -207,13 +219,18 @@ public class ScannerTests
   public void UnpluggedReaderIsClosed()
   {
     RFIDScanner scanner = new RFIDScanner();
-    using ( Device device = new Device( "COM11" ) ) {
-      scanner.Open( device.Port );
-      scanner.ControlUsb( true );
+    File.WriteAllText( "COM110", "" );  // another port, whose name begins with the reader's
+    try {
+      using ( Device device = new Device( "COM11" ) ) {
+        scanner.Open( device.Port );
+        scanner.ControlUsb( true );
+      }
+      for ( int i = 0; i < 80 && scanner.IsOpened(); i++ ) {
+        Thread.Sleep( 100 );
+      }
+      Assert.False( scanner.IsOpened() );
+    } finally {
+      File.Delete( "COM110" );
     }
-    for ( int i = 0; i < 80 && scanner.IsOpened(); i++ ) {
-      Thread.Sleep( 100 );
-    }
-    Assert.False( scanner.IsOpened() );
   }
 }

@@ -157,6 +157,7 @@ namespace PocketReaderDemo
                                             pnlBottom.Enabled = false;
                                             cmbSelectDevice.Enabled = true;
                                             btnConnect.Text = "接続";
+                                            btnRead.Text = "読取開始";
                                         });
 
                                     }catch(Exception ex) {
@@ -188,6 +189,7 @@ namespace PocketReaderDemo
                     pnlBottom.Enabled = false;
                     cmbSelectDevice.Enabled = true;
                     btnConnect.Text = "接続";
+                    btnRead.Text = "読取開始";
                 }
                 catch (Exception ex)
                 {

@@ -296,7 +296,7 @@ namespace GARSAVIA.BUD01
             foreach ( ManagementObject mo in mc.GetInstances() ) {
               object obj = mo.GetPropertyValue("Caption");
               if ( obj != null ) {
-                if ( obj.ToString().Contains( mComPort.PortName.ToUpper() ) ) {
+                if ( obj.ToString().Contains( "(" + mComPort.PortName.ToUpper() + ")" ) ) {
                   exsitsFlag = true;
                   break;
                 }
@@ -965,7 +965,7 @@ namespace GARSAVIA.BUD01
 
       DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
       DateTimeOffset readDate = new DateTimeOffset(dt.ToLocalTime());
-      readDate = readDate.AddSeconds(lTime);
+      readDate = readDate.AddSeconds(lTime).ToLocalTime();
 
       return new TagInformation(pcitbit, epc, 0, readDate);
     }
