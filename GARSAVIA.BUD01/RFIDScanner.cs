@@ -12,117 +12,117 @@ namespace GARSAVIA.BUD01
     /// <summary>
     /// SendDirectCommand に渡す、再起動コマンドのコマンドNo.。
     /// </summary>
-    private const byte CMD_RESTART = (byte) 0x01;
+    private const byte CMD_RESTART = 0x01;
 
     /// <summary>
     /// SendDirectCommand に渡す、稼働状態、メカニカルフィルタ、充電状態の設定を行うコマンドのコマンドNo.。
     /// </summary>
-    private const byte CMD_OPERATE = (byte) 0x08;
+    private const byte CMD_OPERATE = 0x08;
 
     /// <summary>
     /// SendDirectCommand に渡す、RTCに設定する時刻を指定するコマンドのコマンドNo.。
     /// </summary>
-    private const byte CMD_SET_TIME = (byte) 0x0B;
+    private const byte CMD_SET_TIME = 0x0B;
 
     /// <summary>
     /// SendDirectCommand に渡す、装着時情報を読み取るコマンドのコマンドNo.。
     /// </summary>
-    private const byte CMD_GET_INFORMATION = (byte) 0x02;
+    private const byte CMD_GET_INFORMATION = 0x02;
 
     /// <summary>
     /// SendDirectCommand に渡す、MAINファームウェア情報取得のコマンドNo.。
     /// </summary>
-    private const byte CMD_GET_MAIN_FIRM_INFO = (byte) 0x00;
+    private const byte CMD_GET_MAIN_FIRM_INFO = 0x00;
 
     /// <summary>
     /// SendDirectCommand に渡す、BLEファームウェア情報取得コマンドのNo.。
     /// </summary>
-    private const byte CMD_GET_BLE_FIRM_INFO = (byte) 0x30;
+    private const byte CMD_GET_BLE_FIRM_INFO = 0x30;
 
     /// <summary>
     /// SendDirectCommand に渡す、USB機能オープン／クローズ設定のコマンドのNo.。
     /// </summary>
-    private const byte CMD_CONTROL_USB = (byte) 0x03;
+    private const byte CMD_CONTROL_USB = 0x03;
 
     /// <summary>
     /// SendDirectCommand に渡す、タグ連続ポーリングを開始するコマンドのNo.。
     /// </summary>
-    private const byte CMD_START_POLLING = (byte) 0x23;
+    private const byte CMD_START_POLLING = 0x23;
 
     /// <summary>
     /// SendDirectCommand に渡す、タグ連続ポーリングを停止のコマンドのNo.。
     /// </summary>
-    private const byte CMD_STOP_POLLING = (byte) 0x24;
+    private const byte CMD_STOP_POLLING = 0x24;
 
     /// <summary>
     /// SendDirectCommand に渡す、タグ読取り動作種別を設定するコマンドのNo.。
     /// </summary>
-    private const byte CMD_SET_POLLING_POLICY = (byte) 0x05;
+    private const byte CMD_SET_POLLING_POLICY = 0x05;
 
     /// <summary>
     /// SendDirectCommand に渡す、EPCの長さで操作対象となるタグを限定するコマンドのNo.。
     /// </summary>
-    private const byte CMD_SET_POLLING_TARGET = (byte) 0x06;
+    private const byte CMD_SET_POLLING_TARGET = 0x06;
 
     /// <summary>
     /// SendDirectCommand に渡す、無線規約に基づくホッピング、チャネル回数を設定するコマンドのNo.。
     /// </summary>
-    private const byte CMD_SET_POLLING_SETTING = (byte) 0x19;
+    private const byte CMD_SET_POLLING_SETTING = 0x19;
 
     /// <summary>
     /// SendDirectCommand に渡す、無線規約に基づくホッピングのコマンドのNo.。
     /// </summary>
-    private const byte CMD_GET_POLLING_SETTING = (byte) 0x11;
+    private const byte CMD_GET_POLLING_SETTING = 0x11;
 
     /// <summary>
     /// SendDirectCommand に渡す、ＲＳＳＩモニタリンのコマンドのNo.。
     /// </summary>
-    private const byte CMD_CONTROL_RSSI = (byte) 0x07;
+    private const byte CMD_CONTROL_RSSI = 0x07;
 
     /// <summary>
     /// SendDirectCommand に渡す、RFIDタグに対しデータの読み出しを行うコマンドのNo.。
     /// </summary>
-    private const byte CMD_READ_TAG = (byte) 0x25;
+    private const byte CMD_READ_TAG = 0x25;
 
     /// <summary>
     /// SendDirectCommand に渡す、設定に応じて保存されタグ情報を削除するコマンドのNo.。
     /// </summary>
-    private const byte CMD_DELETE_RECORDS = (byte) 0x69;
+    private const byte CMD_DELETE_RECORDS = 0x69;
 
     /// <summary>
     /// SendDirectCommand に渡す、設定に応じて保存されたタグ情報数を取得するコマンドのNo.。
     /// </summary>
-    private const byte CMD_GET_RECORD_COUNT = (byte) 0x68;
+    private const byte CMD_GET_RECORD_COUNT = 0x68;
 
     /// <summary>
     /// SendDirectCommand に渡す、設定に応じて保存されたタグ情報を古い順に取得するコマンドのNo.。
     /// </summary>
-    private const byte CMD_GET_OUT_RECORD = (byte) 0x6A;
+    private const byte CMD_GET_OUT_RECORD = 0x6A;
 
     /// <summary>
     /// SendDirectCommand に渡す、機能種別の設定を行うコマンドのNo.。
     /// </summary>
-    private const byte CMD_SET_FUNCTIONS = (byte) 0x04;
+    private const byte CMD_SET_FUNCTIONS = 0x04;
 
     /// <summary>
     /// SendDirectCommand に渡す、ブザー音パターンの設定を行うコマンドのNo.。
     /// </summary>
-    private const byte CMD_SET_BUZZER_SETTING = (byte) 0x0A;
+    private const byte CMD_SET_BUZZER_SETTING = 0x0A;
 
     /// <summary>
     /// SendDirectCommand に渡す、追加した読み取り設定情報をバックアップ保存領域から読み出すコマンドのNo.。
     /// </summary>
-    private const byte CMD_FRAM_READ = (byte) 0x51;
+    private const byte CMD_FRAM_READ = 0x51;
 
     /// <summary>
     /// SendDirectCommand に渡す、追加した読み取り設定情報配下を通常の動作状態に戻すコマンドのNo.。
     /// </summary>
-    private const byte CMD_FRAM_WRITE = (byte) 0x52;
+    private const byte CMD_FRAM_WRITE = 0x52;
 
     /// <summary>
     /// SendDirectCommand に渡す、デバッグ接続開始を行うコマンドのNo.。
     /// </summary>
-    private const byte CMD_DEBUG_MODE = (byte) 0x99;
+    private const byte CMD_DEBUG_MODE = 0x99;
 
     /// <summary>
     /// BtDevice.ResultData の実データ長の最小データ数。
@@ -185,7 +185,7 @@ namespace GARSAVIA.BUD01
         return;
       }
       mComPort = new SerialPort();
-      mComPort.BaudRate = (115200);
+      mComPort.BaudRate = 115200;
       mComPort.DataBits = 8;
       mComPort.Parity = Parity.None;
       mComPort.StopBits = StopBits.One;
@@ -1029,8 +1029,8 @@ namespace GARSAVIA.BUD01
       USBCommandBuilder builder = new USBCommandBuilder(CMD_SET_BUZZER_SETTING);
 
       builder.AddParameter( buzzerPattern == 0x01 ? (byte) 0x01 : (byte) 0x00 );
-      builder.AddParameter((byte) 0x7B);
-      builder.AddParameter((byte) 0x00);
+      builder.AddParameter(0x7B);
+      builder.AddParameter(0x00);
 
       byte[] command = builder.Build();
       ResponseData response = SendDirectCommand(command);
@@ -1082,7 +1082,7 @@ namespace GARSAVIA.BUD01
       // コマンド作成処理 0001A047
       builder = new USBCommandBuilder(CMD_FRAM_WRITE);
       builder.AddParameters(new byte[] { 0x00, 0xA0, 0x47 });
-      builder.AddParameter( (byte) 0x01 );
+      builder.AddParameter( 0x01 );
       builder.AddParameter( (byte) qValue );
 
       byte[] dataCommand = builder.Build();
@@ -1125,7 +1125,7 @@ namespace GARSAVIA.BUD01
       // コマンド作成処理 0001A047
       builder = new USBCommandBuilder(CMD_FRAM_READ);
       builder.AddParameters(new byte[] { 0x00, 0xA0, 0x47 });
-      builder.AddParameter((byte) 0x01);
+      builder.AddParameter(0x01);
 
       byte[] dataCommand = builder.Build();
       response = SendDirectCommand(dataCommand);
