@@ -215,8 +215,8 @@ namespace GARSAVIA.BUD01
               continue;
             }
 
-          } catch ( System.TimeoutException e ) {
-          } catch ( Exception e ) {
+          } catch ( System.TimeoutException ) {
+          } catch ( Exception ) {
             if ( !IsOpened() ) {
               mReceiveData.Clear();
               break;
@@ -265,8 +265,7 @@ namespace GARSAVIA.BUD01
             }
 
             // 連続ポーリングによるデータ取得は処理方法が異なるため、専用の分岐処理で対応します。
-            byte v = this.mRequest[2];
-            if (v == CMD_START_POLLING )
+            if ( this.mRequest[2] == CMD_START_POLLING )
             {
               if (DataReceivedHandler != null)
               {
