@@ -418,7 +418,7 @@ namespace GARSAVIA.BUD01
 
       CheckOpenState();
 
-      // 段階2:1970/01/01 00:00:16(UTC)以降の時間を指定可能な様にチェックを追加
+      // 1970/01/01 00:00:16(UTC)以降の時間を指定可能な様にチェックを追加
       long unixTime = datetime.ToUnixTimeSeconds();
       if(unixTime < 16) {
         throw new ArgumentException( "1970/01/01 00:00:16(UTC)より過去は指定できません" );

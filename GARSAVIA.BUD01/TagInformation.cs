@@ -49,7 +49,7 @@ namespace GARSAVIA.BUD01
 
       double max_Level = Math.Max(IQLevelI, IQLevelQ);
       double diff_Level = Math.Abs(Convert.ToInt64(IQLevelI) - Convert.ToInt64(IQLevelQ));
-      int rssi = (int) ((2.1 * max_Level) + (10 * Math.Log10((1 + Math.Pow(10, (diff_Level / 10 * -1))))) - 79.5);  // 段階2：RSSIの計算式変更
+      int rssi = (int) ((2.1 * max_Level) + (10 * Math.Log10((1 + Math.Pow(10, (diff_Level / 10 * -1))))) - 79.5);  // RSSIの計算式
 
       // 読み取り日時
       DateTimeOffset readDate = DateTimeOffset.Now;
