@@ -290,19 +290,19 @@ namespace GARSAVIA.BUD01
           try {
             Thread.Sleep(3000);
 
-            bool exsitsFlag = false;
+            bool existsFlag = false;
             ManagementClass mc = new ManagementClass("Win32_PnPEntity");
             foreach ( ManagementObject mo in mc.GetInstances() ) {
               object obj = mo.GetPropertyValue("Caption");
               if ( obj != null ) {
                 if ( obj.ToString().Contains( "(" + mComPort.PortName.ToUpper() + ")" ) ) {
-                  exsitsFlag = true;
+                  existsFlag = true;
                   break;
                 }
               }
             }
 
-            if ( !exsitsFlag ) {
+            if ( !existsFlag ) {
               Close();
             }
 
@@ -946,14 +946,14 @@ namespace GARSAVIA.BUD01
       // PC-IT ビット
       String pcitbit = BitConverter.ToString(new byte[] { response.OtherInfo[0], response.OtherInfo[1] }).Replace("-", string.Empty);
 
-      int bit = response.OtherInfo[0] >> 3;
-      bit *= 4;
+      int epcDigits = response.OtherInfo[0] >> 3;
+      epcDigits *= 4;
 
       byte[] epcBytes = new byte[response.OtherInfo.Length - 6];
       Array.Copy(response.OtherInfo, 2, epcBytes, 0, epcBytes.Length);
       // EPC
       String epc = BitConverter.ToString(epcBytes).Replace("-", string.Empty);
-      epc = epc.Substring(0, bit);
+      epc = epc.Substring(0, epcDigits);
 
       // 読み取り日時
       uint lTime = 0;

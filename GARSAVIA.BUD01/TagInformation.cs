@@ -35,8 +35,8 @@ namespace GARSAVIA.BUD01
       String pcitbit = BitConverter.ToString(new byte[] { tagData[ 0 ], tagData[ 1 ] }).Replace("-", string.Empty);
 
       // EPC情報
-      int bit = tagData.Length - 4;
-      String epc = BitConverter.ToString(tagData, 2, bit).Replace("-", string.Empty);
+      int epcLength = tagData.Length - 4;
+      String epc = BitConverter.ToString(tagData, 2, epcLength).Replace("-", string.Empty);
 
       // RSSI情報
       String tmpRssi = tagData[ tagData.Length - 2 ].ToString("X2");

@@ -34,7 +34,7 @@ namespace PocketReaderDemo
             this.pnlTagListBottom = new System.Windows.Forms.Panel();
             this.btnClear = new System.Windows.Forms.Button();
             this.btnRead = new System.Windows.Forms.Button();
-            this.groupBox1 = new System.Windows.Forms.GroupBox();
+            this.grpTotalCount = new System.Windows.Forms.GroupBox();
             this.lblReadTotalCount = new System.Windows.Forms.Label();
             this.grpUniqueCount = new System.Windows.Forms.GroupBox();
             this.lblReadUniqueCount = new System.Windows.Forms.Label();
@@ -45,7 +45,7 @@ namespace PocketReaderDemo
             this.grpTagList.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.gridTagList)).BeginInit();
             this.pnlTagListBottom.SuspendLayout();
-            this.groupBox1.SuspendLayout();
+            this.grpTotalCount.SuspendLayout();
             this.grpUniqueCount.SuspendLayout();
             this.SuspendLayout();
             // 
@@ -217,7 +217,7 @@ namespace PocketReaderDemo
             // 
             this.pnlTagListBottom.Controls.Add(this.btnClear);
             this.pnlTagListBottom.Controls.Add(this.btnRead);
-            this.pnlTagListBottom.Controls.Add(this.groupBox1);
+            this.pnlTagListBottom.Controls.Add(this.grpTotalCount);
             this.pnlTagListBottom.Controls.Add(this.grpUniqueCount);
             this.pnlTagListBottom.Dock = System.Windows.Forms.DockStyle.Bottom;
             this.pnlTagListBottom.Location = new System.Drawing.Point(3, 313);
@@ -249,16 +249,16 @@ namespace PocketReaderDemo
             this.btnRead.UseVisualStyleBackColor = true;
             this.btnRead.Click += new System.EventHandler(this.btnRead_Click);
             // 
-            // groupBox1
+            // grpTotalCount
             // 
-            this.groupBox1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.groupBox1.Controls.Add(this.lblReadTotalCount);
-            this.groupBox1.Location = new System.Drawing.Point(3, 7);
-            this.groupBox1.Name = "groupBox1";
-            this.groupBox1.Size = new System.Drawing.Size(100, 50);
-            this.groupBox1.TabIndex = 2;
-            this.groupBox1.TabStop = false;
-            this.groupBox1.Text = "読取総数";
+            this.grpTotalCount.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
+            this.grpTotalCount.Controls.Add(this.lblReadTotalCount);
+            this.grpTotalCount.Location = new System.Drawing.Point(3, 7);
+            this.grpTotalCount.Name = "grpTotalCount";
+            this.grpTotalCount.Size = new System.Drawing.Size(100, 50);
+            this.grpTotalCount.TabIndex = 2;
+            this.grpTotalCount.TabStop = false;
+            this.grpTotalCount.Text = "読取総数";
             // 
             // lblReadTotalCount
             // 
@@ -321,7 +321,7 @@ namespace PocketReaderDemo
             ((System.ComponentModel.ISupportInitialize)(this.gridTagList)).EndInit();
             this.pnlTagListBottom.ResumeLayout(false);
             this.pnlTagListBottom.PerformLayout();
-            this.groupBox1.ResumeLayout(false);
+            this.grpTotalCount.ResumeLayout(false);
             this.grpUniqueCount.ResumeLayout(false);
             this.ResumeLayout(false);
 
@@ -343,7 +343,7 @@ namespace PocketReaderDemo
         private System.Windows.Forms.Label lblFolderpath;
         private System.Windows.Forms.Panel pnlTagListBottom;
         private System.Windows.Forms.Label lblReadUniqueCount;
-        private System.Windows.Forms.GroupBox groupBox1;
+        private System.Windows.Forms.GroupBox grpTotalCount;
         private System.Windows.Forms.Label lblReadTotalCount;
         private System.Windows.Forms.GroupBox grpUniqueCount;
         private System.Windows.Forms.Button btnRead;
